@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WindowsGame1.Tests
+{
+    public class GameTests
+    {
+        // Starts the real game as Program does; one Update and one Draw per frame.
+        static Game1 Start()
+        {
+            var game = new Game1();
+            game.IsFixedTimeStep = false;
+            Frames(game, 1);
+            return game;
+        }
+
+        // Holds the given keys down for n frames.
+        static void Frames(Game1 game, int n, params Keys[] keys)
+        {
+            var held = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            held.Clear();
+            held.AddRange(keys);
+            for (int i = 0; i < n; i++)
+                game.RunOneFrame();
+        }
+
+        static T Get<T>(Game1 game, string name)
+        {
+            return (T)typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        }
+
+        static void Set(Game1 game, string name, object value)
+        {
+            typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, value);
+        }
+
+        [Fact]
+        public void StartsOnTitleWithMusic()
+        {
+            using var game = Start();
+            Frames(game, 2);
+            Assert.Equal(1000, game.GraphicsDevice.PresentationParameters.BackBufferWidth);
+            Assert.Equal(700, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
+            Assert.Equal("<電腦遊戲設計 第四組 娜美尋寶記>", game.Window.Title);
+            Assert.Equal(0, Get<int>(game, "enter"));
+            var audio = Get<MyAudio>(game, "audio");
+            audio.PauseBGM();
+            Assert.True(audio.IsBgmPause());
+        }
+    }
+}
