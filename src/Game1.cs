@@ -161,6 +161,7 @@ namespace WindowsGame1
             if (keys.IsKeyDown(Keys.Escape))
                 this.Exit();
 
+            audio.Update();
 
             base.Update(gameTime);
         }

@@ -55,10 +55,10 @@ namespace WindowsGame1 {
         public bool IsBgmPause() { return bgm.IsPaused; }
         public void Update()
         {
+            ae.Update();
             if (bgm.IsStopped)
             {
             PlayBgm();
-            ae.Update();
             }
         }
     }

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Reflection;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -12,6 +15,9 @@ namespace WindowsGame1.Tests
         // Starts the real game as Program does; one Update and one Draw per frame.
         static Game1 Start()
         {
+            // Disposing a game closes the sound device but leaves it marked as open: mark it closed.
+            var state = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            state.SetValue(null, Enum.ToObject(state.FieldType, 0));
             var game = new Game1();
             game.IsFixedTimeStep = false;
             Frames(game, 1);
@@ -47,6 +53,18 @@ namespace WindowsGame1.Tests
             Assert.Equal(700, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
             Assert.Equal("<電腦遊戲設計 第四組 娜美尋寶記>", game.Window.Title);
             Assert.Equal(0, Get<int>(game, "enter"));
+            var audio = Get<MyAudio>(game, "audio");
+            audio.PauseBGM();
+            Assert.True(audio.IsBgmPause());
+        }
+
+        [Fact]
+        public void MusicStartsAgainAfterItsWaveEnds()
+        {
+            using var game = Start();
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 3)
+                Frames(game, 1);
             var audio = Get<MyAudio>(game, "audio");
             audio.PauseBGM();
             Assert.True(audio.IsBgmPause());
