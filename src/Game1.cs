@@ -230,11 +230,14 @@ namespace WindowsGame1
                              dx= 1000+array1[ii-1]*2*80;
                             }
                             else
+                            {
+                                b = 0;
                                 dx=1000;
+                            }
                             for (int a1 = 0; a1 < array[ii]; a1++)
                             {
                                 // Each step of the rising run moves 80 px right and 85 px up.
-                                Rectangle dRect1 = new Rectangle(dx + 80 * a1 + Offset_Y, graphics.PreferredBackBufferWidth - 85 - 70 - 85 * a1, 80, 85);
+                                Rectangle dRect1 = new Rectangle(dx + 80 * a1 + Offset_Y, graphics.PreferredBackBufferHeight - 85 - 70 - 85 * a1, 80, 85);
                                 //判斷有無碰撞
                                 if (pRect.Intersects(dRect1))
                                 {

@@ -34,6 +34,23 @@ namespace WindowsGame1.Tests
                 game.RunOneFrame();
         }
 
+        // Enter on the title, then again on the instructions.
+        static void Play(Game1 game)
+        {
+            Frames(game, 1, Keys.Enter);
+            Frames(game, 1);
+            Frames(game, 1, Keys.Enter);
+            Frames(game, 1);
+        }
+
+        // Steps play until the score or lives change, at most n frames.
+        static void UntilHit(Game1 game, int n)
+        {
+            int score = Get<int>(game, "score"), life = Get<int>(game, "life");
+            for (int i = 0; i < n && Get<int>(game, "score") == score && Get<int>(game, "life") == life; i++)
+                Frames(game, 1);
+        }
+
         static T Get<T>(Game1 game, string name)
         {
             return (T)typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
@@ -68,6 +85,19 @@ namespace WindowsGame1.Tests
             var audio = Get<MyAudio>(game, "audio");
             audio.PauseBGM();
             Assert.True(audio.IsBgmPause());
+        }
+
+        [Fact]
+        public void RisingTreasureOnTheGroundIsCollected()
+        {
+            using var game = Start();
+            Play(game);
+            Set(game, "X", 0);
+            Set(game, "Y", 0);
+            Set(game, "Offset_Y", -880);
+            UntilHit(game, 20);
+            Assert.Equal(10, Get<int>(game, "score"));
+            Assert.Equal(1, Get<int[]>(game, "array2")[0]);
         }
     }
 }
