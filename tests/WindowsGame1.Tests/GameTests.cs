@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -41,6 +43,17 @@ namespace WindowsGame1.Tests
             Frames(game, 1);
             Frames(game, 1, Keys.Enter);
             Frames(game, 1);
+        }
+
+        // Starts play with the character at the left edge, y above the ground, the world scrolled to offset.
+        static Game1 PlayAt(int y, int offset)
+        {
+            var game = Start();
+            Play(game);
+            Set(game, "X", 0);
+            Set(game, "Y", y);
+            Set(game, "Offset_Y", offset);
+            return game;
         }
 
         // Steps play until the score or lives change, at most n frames.
@@ -90,14 +103,134 @@ namespace WindowsGame1.Tests
         [Fact]
         public void RisingTreasureOnTheGroundIsCollected()
         {
-            using var game = Start();
-            Play(game);
-            Set(game, "X", 0);
-            Set(game, "Y", 0);
-            Set(game, "Offset_Y", -880);
+            using var game = PlayAt(0, -880);
             UntilHit(game, 20);
             Assert.Equal(10, Get<int>(game, "score"));
             Assert.Equal(1, Get<int[]>(game, "array2")[0]);
+        }
+
+        [Fact]
+        public void EnterStepsFromTitleToInstructionsToPlay()
+        {
+            using var game = Start();
+            Frames(game, 1, Keys.Enter);
+            Assert.Equal(1, Get<int>(game, "enter"));
+            Frames(game, 3, Keys.Enter);
+            Assert.Equal(1, Get<int>(game, "enter"));
+            Frames(game, 1);
+            Frames(game, 1, Keys.Enter);
+            Assert.Equal(2, Get<int>(game, "enter"));
+        }
+
+        [Fact]
+        public void PlayScrollsFourPixelsAFrame()
+        {
+            using var game = Start();
+            Frames(game, 3);
+            Assert.Equal(0, Get<int>(game, "Offset_Y"));
+            Play(game);
+            int offset = Get<int>(game, "Offset_Y");
+            Frames(game, 5);
+            Assert.Equal(offset - 20, Get<int>(game, "Offset_Y"));
+        }
+
+        [Fact]
+        public void ArrowKeysMoveWithinTheirLimits()
+        {
+            using var game = Start();
+            int x = Get<int>(game, "X");
+            Frames(game, 1);
+            Assert.Equal(x - 5, Get<int>(game, "X"));
+            Frames(game, 100);
+            Assert.Equal(0, Get<int>(game, "X"));
+            Frames(game, 1, Keys.Right);
+            Assert.Equal(2, Get<int>(game, "X"));
+            Set(game, "X", 840);
+            Frames(game, 10, Keys.Right);
+            Assert.Equal(852, Get<int>(game, "X"));
+            int y = Get<int>(game, "Y");
+            Frames(game, 1, Keys.Down);
+            Assert.Equal(y - 3, Get<int>(game, "Y"));
+            Frames(game, 100, Keys.Up);
+            Assert.Equal(483, Get<int>(game, "Y"));
+        }
+
+        [Fact]
+        public void TreasuresCountOnceAndFrameFourTakesALife()
+        {
+            using var game = PlayAt(240, -1200);
+            var collected = Get<int[]>(game, "array2");
+            // Slot 4, the top of the second stack's rising run, comes first at this height.
+            UntilHit(game, 20);
+            Assert.Equal(2, Get<int>(game, "life"));
+            Assert.Equal(0, Get<int>(game, "score"));
+            Assert.Equal(1, collected[4]);
+            Frames(game, 5);
+            Assert.Equal(2, Get<int>(game, "life"));
+            // Then slot 5, the top of its falling run.
+            UntilHit(game, 40);
+            Assert.Equal(10, Get<int>(game, "score"));
+            Assert.Equal(2, Get<int>(game, "life"));
+            Assert.Equal(1, collected[5]);
+        }
+
+        [Fact]
+        public void CharacterShrinksAsLivesDrop()
+        {
+            using var game = Start();
+            Play(game);
+            foreach (var (life, sprite) in new[] { (2, "player2"), (1, "player3") })
+            {
+                Set(game, "life", life);
+                Frames(game, 1);
+                var texture = Get<Texture2D>(game, sprite);
+                var rect = Get<Rectangle>(game, "pRect");
+                Assert.Equal((texture.Width, texture.Height), (rect.Width, rect.Height));
+            }
+        }
+
+        [Fact]
+        public void GameOverStopsCollectingUntilEnterStartsOver()
+        {
+            using var game = PlayAt(0, -880);
+            Set(game, "life", 0);
+            Set(game, "score", 30);
+            var collected = Get<int[]>(game, "array2");
+            var counted = Get<int[]>(game, "soud");
+            collected[3] = counted[3] = 1;
+            Frames(game, 20);
+            Assert.Equal(30, Get<int>(game, "score"));
+            Assert.Equal(0, collected[0]);
+            Frames(game, 1, Keys.Enter);
+            Assert.Equal(0, Get<int>(game, "enter"));
+            Assert.Equal(0, Get<int>(game, "score"));
+            Assert.Equal(3, Get<int>(game, "life"));
+            Assert.Equal(0, Get<int>(game, "Offset_Y"));
+            Assert.DoesNotContain(1, collected);
+            Assert.DoesNotContain(1, counted);
+        }
+
+        [Fact]
+        public void EscapeQuits()
+        {
+            using var game = Start();
+            bool exiting = false;
+            game.Exiting += (sender, args) => exiting = true;
+            Frames(game, 2, Keys.Escape);
+            Assert.True(exiting);
+        }
+
+        [Fact]
+        public void MusicStaysPausedUntilResumed()
+        {
+            using var game = Start();
+            var audio = Get<MyAudio>(game, "audio");
+            audio.PauseBGM();
+            Frames(game, 5);
+            Assert.True(audio.IsBgmPause());
+            audio.ResumeBGM();
+            Frames(game, 1);
+            Assert.False(audio.IsBgmPause());
         }
     }
 }
