@@ -218,7 +218,7 @@ namespace WindowsGame1
                     }
             //設定結束
             //畫寶藏
-                    if (life != 0)
+                    if (life > 0)
                     { 
                         for( int ii=0 ;ii< array.Length;ii++)
                         { 
@@ -397,7 +397,7 @@ namespace WindowsGame1
             oldState = keyState;
             // Reached only from play, because life changes only there. The game-over art is drawn
             // over the final scene and score.
-            if (life == 0)
+            if (life <= 0)
             {
 
                 Vector2 v4 = new Vector2(270, 0);

@@ -208,6 +208,18 @@ namespace WindowsGame1.Tests
             Assert.Equal(0, Get<int>(game, "Offset_Y"));
             Assert.DoesNotContain(1, collected);
             Assert.DoesNotContain(1, counted);
+
+            // On the last life, the two purple tops of the fifth stack touched at once still end the game.
+            Frames(game, 1);
+            Play(game);
+            Set(game, "Y", 100);
+            Set(game, "Offset_Y", -3000);
+            Set(game, "life", 1);
+            Set(game, "X", 375);
+            Frames(game, 2);
+            int score = Get<int>(game, "score");
+            Frames(game, 60);
+            Assert.Equal(score, Get<int>(game, "score"));
         }
 
         [Fact]
