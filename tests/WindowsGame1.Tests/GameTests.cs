@@ -217,6 +217,7 @@ namespace WindowsGame1.Tests
             Set(game, "life", 1);
             Set(game, "X", 375);
             Frames(game, 2);
+            Assert.True(Get<int>(game, "life") <= 0);
             int score = Get<int>(game, "score");
             Frames(game, 60);
             Assert.Equal(score, Get<int>(game, "score"));
