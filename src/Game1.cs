@@ -25,7 +25,7 @@ namespace WindowsGame1
         /// Decremented by 4 on every frame drawn during play, so the world scrolls left. A restart
         /// sets it back to 0.
         /// </summary>
-        int Offset_Y = 0;
+        int Offset_X = 0;
         /// <summary>
         /// X is the character's left edge in pixels. Update keeps it between about 0 and 852.
         /// </summary>
@@ -205,7 +205,7 @@ namespace WindowsGame1
             if (enter==2)
             {
             //設定開始
-                Offset_Y -=4 ;//背景卷軸
+                Offset_X -=4 ;//背景卷軸
                 //畫背景
                 for (int a = -1; a <= screenWidth / mySpriteTexture.Height + 1; a++)
                 {
@@ -213,7 +213,7 @@ namespace WindowsGame1
                     {
                         // C# remainder keeps the sign, so the shift stays within one tile to the
                         // left. With a width of 256 and an offset of -300 the shift is -44.
-                        Vector2 vector2 = new Vector2(a * mySpriteTexture.Width + Offset_Y % mySpriteTexture.Width, b1 * mySpriteTexture.Height);
+                        Vector2 vector2 = new Vector2(a * mySpriteTexture.Width + Offset_X % mySpriteTexture.Width, b1 * mySpriteTexture.Height);
                         spriteBatch.Draw(mySpriteTexture, vector2, Color.White);
                     }
             //設定結束
@@ -237,7 +237,7 @@ namespace WindowsGame1
                             for (int a1 = 0; a1 < array[ii]; a1++)
                             {
                                 // Each step of the rising run moves 80 px right and 85 px up.
-                                Rectangle dRect1 = new Rectangle(dx + 80 * a1 + Offset_Y, graphics.PreferredBackBufferHeight - 85 - 70 - 85 * a1, 80, 85);
+                                Rectangle dRect1 = new Rectangle(dx + 80 * a1 + Offset_X, graphics.PreferredBackBufferHeight - 85 - 70 - 85 * a1, 80, 85);
                                 //判斷有無碰撞
                                 if (pRect.Intersects(dRect1))
                                 {
@@ -274,7 +274,7 @@ namespace WindowsGame1
                             // each lower a1 sits 85 px higher.
                             for (int a1 = array[ii] - 1; a1 >= 0; a1--)
                             {
-                                Rectangle dRect2 = new Rectangle(dx + 80 * a1 + Offset_Y, graphics.PreferredBackBufferHeight - 70 - 85 * (array[ii] - a1), 80, 85);
+                                Rectangle dRect2 = new Rectangle(dx + 80 * a1 + Offset_X, graphics.PreferredBackBufferHeight - 70 - 85 * (array[ii] - a1), 80, 85);
                                 if (pRect.Intersects(dRect2))
                                 {
                                     array2[a1 + b] = 1;
@@ -379,7 +379,7 @@ namespace WindowsGame1
                     b = 0;
                     score = 0;
                     life = 3;
-                    Offset_Y = 0;
+                    Offset_X = 0;
                     for (int a = 0; a < 200; a++)
                     {
                         array2[a] = 0;

@@ -52,7 +52,7 @@ namespace WindowsGame1.Tests
             Play(game);
             Set(game, "X", 0);
             Set(game, "Y", y);
-            Set(game, "Offset_Y", offset);
+            Set(game, "Offset_X", offset);
             return game;
         }
 
@@ -127,11 +127,11 @@ namespace WindowsGame1.Tests
         {
             using var game = Start();
             Frames(game, 3);
-            Assert.Equal(0, Get<int>(game, "Offset_Y"));
+            Assert.Equal(0, Get<int>(game, "Offset_X"));
             Play(game);
-            int offset = Get<int>(game, "Offset_Y");
+            int offset = Get<int>(game, "Offset_X");
             Frames(game, 5);
-            Assert.Equal(offset - 20, Get<int>(game, "Offset_Y"));
+            Assert.Equal(offset - 20, Get<int>(game, "Offset_X"));
         }
 
         [Fact]
@@ -205,7 +205,7 @@ namespace WindowsGame1.Tests
             Assert.Equal(0, Get<int>(game, "enter"));
             Assert.Equal(0, Get<int>(game, "score"));
             Assert.Equal(3, Get<int>(game, "life"));
-            Assert.Equal(0, Get<int>(game, "Offset_Y"));
+            Assert.Equal(0, Get<int>(game, "Offset_X"));
             Assert.DoesNotContain(1, collected);
             Assert.DoesNotContain(1, counted);
 
@@ -213,7 +213,7 @@ namespace WindowsGame1.Tests
             Frames(game, 1);
             Play(game);
             Set(game, "Y", 100);
-            Set(game, "Offset_Y", -3000);
+            Set(game, "Offset_X", -3000);
             Set(game, "life", 1);
             Set(game, "X", 375);
             Frames(game, 2);
