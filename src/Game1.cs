@@ -173,7 +173,7 @@ namespace WindowsGame1
         protected override void Draw(GameTime gameTime)
         {
             int screenWidth = graphics.GraphicsDevice.Viewport.Width;
-            int sceenHeight = graphics.GraphicsDevice.Viewport.Height;
+            int screenHeight = graphics.GraphicsDevice.Viewport.Height;
             int b = 0;
             textpos = new Vector2(800, 50);
             String text = "Grade: " + score.ToString();
@@ -209,7 +209,7 @@ namespace WindowsGame1
                 //畫背景
                 for (int a = -1; a <= screenWidth / mySpriteTexture.Height + 1; a++)
                 {
-                    for (int b1 = -1; b1 <= sceenHeight / mySpriteTexture.Width + 1; b1++)
+                    for (int b1 = -1; b1 <= screenHeight / mySpriteTexture.Width + 1; b1++)
                     {
                         // C# remainder keeps the sign, so the shift stays within one tile to the
                         // left. With a width of 256 and an offset of -300 the shift is -44.
