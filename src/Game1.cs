@@ -16,8 +16,8 @@ namespace WindowsGame1
         SpriteBatch spriteBatch;
         Texture2D mySpriteTexture;
         Texture2D start;
-        Texture2D point;
-        Texture2D D123, player1, player2, player3, player4;
+        Texture2D intro;
+        Texture2D treasure, player1, player2, player3, player4;
         Texture2D heart, over;
         Rectangle pRect;
         int dx;
@@ -111,13 +111,13 @@ namespace WindowsGame1
             spriteBatch = new SpriteBatch(GraphicsDevice);
             mySpriteTexture = Content.Load<Texture2D>("background");
             start =Content.Load<Texture2D>("cover");//讀取圖片
-            point = Content.Load<Texture2D>("intro");
+            intro = Content.Load<Texture2D>("intro");
             player1 = Content.Load<Texture2D>("nami-big"); ;
             player2 = Content.Load<Texture2D>("nami-middle");
             player3 = Content.Load<Texture2D>("nami-small");
             player4 = Content.Load<Texture2D>("gameover-pic");
             over = Content.Load<Texture2D>("game over");
-            D123 = Content.Load<Texture2D>("treasure");//讀取圖片
+            treasure = Content.Load<Texture2D>("treasure");//讀取圖片
             Font1 = Content.Load<SpriteFont>("SpriteFont1");
             heart = Content.Load<Texture2D>("life");
         }
@@ -193,7 +193,7 @@ namespace WindowsGame1
             }
             if (enter == 1)
             {
-                spriteBatch.Draw(point, v2, Color.White);
+                spriteBatch.Draw(intro, v2, Color.White);
                 if (keyState.IsKeyDown(Keys.Enter) && oldState.IsKeyUp(Keys.Enter) )
                 {
                     enter = 2;
@@ -255,7 +255,7 @@ namespace WindowsGame1
                                     }
                                 }
                                 if (array2[a1 + b] == 0)
-                                    spriteBatch.Draw(D123, dRect1, dRect[(a1 + b) % 5], Color.White);//畫一般寶藏
+                                    spriteBatch.Draw(treasure, dRect1, dRect[(a1 + b) % 5], Color.White);//畫一般寶藏
                             }
                             if (ii > 0)
                             {
@@ -289,7 +289,7 @@ namespace WindowsGame1
                                     }
                                 }
                                 if (array2[a1 + b] == 0)
-                                    spriteBatch.Draw(D123, dRect2, dRect[(a1 + ii) % 5], Color.White);
+                                    spriteBatch.Draw(treasure, dRect2, dRect[(a1 + ii) % 5], Color.White);
                             }
                             if (ii == array.Length)
                             {
