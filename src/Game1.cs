@@ -44,22 +44,22 @@ namespace WindowsGame1
         /// Stack heights. Each entry produces a rising run and then a falling run of that many
         /// treasures.
         /// </summary>
-        int[] array = new Int32[] { 1, 3, 6, 4, 2, 1, 3, 5, 1, 4, 6, 5, 3, 6, 1, 1, 4, 2, 3, 4,   1, 3, 6, 4, 2, 1, 3, 5, 1, 4, 6, 5, 3, 6, 1, 1, 4, 2, 3, 4 };
+        int[] stackHeights = new Int32[] { 1, 3, 6, 4, 2, 1, 3, 5, 1, 4, 6, 5, 3, 6, 1, 1, 4, 2, 3, 4,   1, 3, 6, 4, 2, 1, 3, 5, 1, 4, 6, 5, 3, 6, 1, 1, 4, 2, 3, 4 };
         /// <summary>
-        /// Start offsets for the stacks. Stack ii begins at 1000 + array1[ii-1]*160 px, so
-        /// array1[0]=1 puts stack 1 at 1160. This array needs at least array.Length-1 entries.
+        /// Start offsets for the stacks. Stack ii begins at 1000 + stackStarts[ii-1]*160 px, so
+        /// stackStarts[0]=1 puts stack 1 at 1160. This array needs at least stackHeights.Length-1 entries.
         /// </summary>
-        int[] array1 = new Int32[] { 1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65,  1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65 };
+        int[] stackStarts = new Int32[] { 1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65,  1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65 };
         /// <summary>
         /// Set to 1 when a treasure slot is collected, which stops it from being drawn. The largest
         /// slot index reached is 141, inside the 200 entries.
         /// </summary>
-        int[] array2 = new int[200];
+        int[] collected = new int[200];
         /// <summary>
         /// Marks slots that have already played the sound and changed the score or lives, so each
         /// slot counts once.
         /// </summary>
-        int[] soud = new int[200];
+        int[] counted = new int[200];
         int score = 0;
         /// <summary>
         /// Screen state: 0 is the title, 1 the instructions, 2 play.
@@ -220,32 +220,32 @@ namespace WindowsGame1
             //畫寶藏
                     if (life > 0)
                     { 
-                        for( int ii=0 ;ii< array.Length;ii++)
+                        for( int ii=0 ;ii< stackHeights.Length;ii++)
                         { 
                             if (ii>0)
                             { 
                              // b is the first slot index of this stack's rising run, so that runs
-                             // get separate entries in array2 and soud.
-                             b = array1[ii-1]*2;
-                             dx= 1000+array1[ii-1]*2*80;
+                             // get separate entries in collected and counted.
+                             b = stackStarts[ii-1]*2;
+                             dx= 1000+stackStarts[ii-1]*2*80;
                             }
                             else
                             {
                                 b = 0;
                                 dx=1000;
                             }
-                            for (int a1 = 0; a1 < array[ii]; a1++)
+                            for (int a1 = 0; a1 < stackHeights[ii]; a1++)
                             {
                                 // Each step of the rising run moves 80 px right and 85 px up.
                                 Rectangle dRect1 = new Rectangle(dx + 80 * a1 + Offset_X, graphics.PreferredBackBufferHeight - 85 - 70 - 85 * a1, 80, 85);
                                 //判斷有無碰撞
                                 if (pRect.Intersects(dRect1))
                                 {
-                                    array2[a1 + b] = 1;
-                                    if (array2[a1 + b] == 1 && soud[a1 + b] == 0)
+                                    collected[a1 + b] = 1;
+                                    if (collected[a1 + b] == 1 && counted[a1 + b] == 0)
                                     {
                                         audio.PlaySound("chimes");
-                                        soud[a1 + b] = 1;
+                                        counted[a1 + b] = 1;
                                         // Every slot whose index mod 5 is 4 takes a life, and it
                                         // uses sprite frame 4. Every other slot adds 10 points.
                                         if ((a1 + b) % 5 == 4)
@@ -254,44 +254,44 @@ namespace WindowsGame1
                                             score += 10;
                                     }
                                 }
-                                if (array2[a1 + b] == 0)
+                                if (collected[a1 + b] == 0)
                                     spriteBatch.Draw(treasure, dRect1, dRect[(a1 + b) % 5], Color.White);//畫一般寶藏
                             }
                             if (ii > 0)
                             {
                                 // Moves b and dx past the rising run, so the falling run starts
-                                // right after it. For ii=0 and array[0]=1 that gives b=1 and
+                                // right after it. For ii=0 and stackHeights[0]=1 that gives b=1 and
                                 // dx=1080.
-                                b = array1[ii - 1] * 2 + array[ii];
-                                dx = 1000 + array1[ii - 1] * 80 * 2 + array[ii] * 80;
+                                b = stackStarts[ii - 1] * 2 + stackHeights[ii];
+                                dx = 1000 + stackStarts[ii - 1] * 80 * 2 + stackHeights[ii] * 80;
                             }
                             else
                             { 
-                                b = array[ii];
-                                dx =1000 +array[ii]*80;
+                                b = stackHeights[ii];
+                                dx =1000 +stackHeights[ii]*80;
                             }
-                            // With height 700, a1 = array[ii]-1 is the lowest tile at y=545, and
+                            // With height 700, a1 = stackHeights[ii]-1 is the lowest tile at y=545, and
                             // each lower a1 sits 85 px higher.
-                            for (int a1 = array[ii] - 1; a1 >= 0; a1--)
+                            for (int a1 = stackHeights[ii] - 1; a1 >= 0; a1--)
                             {
-                                Rectangle dRect2 = new Rectangle(dx + 80 * a1 + Offset_X, graphics.PreferredBackBufferHeight - 70 - 85 * (array[ii] - a1), 80, 85);
+                                Rectangle dRect2 = new Rectangle(dx + 80 * a1 + Offset_X, graphics.PreferredBackBufferHeight - 70 - 85 * (stackHeights[ii] - a1), 80, 85);
                                 if (pRect.Intersects(dRect2))
                                 {
-                                    array2[a1 + b] = 1;
-                                    if (array2[a1 + b] == 1 && soud[a1 + b] == 0)
+                                    collected[a1 + b] = 1;
+                                    if (collected[a1 + b] == 1 && counted[a1 + b] == 0)
                                     {
                                         audio.PlaySound("chimes");
-                                        soud[a1 + b] = 1;
+                                        counted[a1 + b] = 1;
                                         if ((a1 + ii) % 5 == 4)
                                             life--;
                                         else
                                             score += 10;
                                     }
                                 }
-                                if (array2[a1 + b] == 0)
+                                if (collected[a1 + b] == 0)
                                     spriteBatch.Draw(treasure, dRect2, dRect[(a1 + ii) % 5], Color.White);
                             }
-                            if (ii == array.Length)
+                            if (ii == stackHeights.Length)
                             {
                                 life = 1;
                             }
@@ -382,8 +382,8 @@ namespace WindowsGame1
                     Offset_X = 0;
                     for (int a = 0; a < 200; a++)
                     {
-                        array2[a] = 0;
-                    soud[a] = 0;
+                        collected[a] = 0;
+                    counted[a] = 0;
                     }
                 }
                 // Hearts are placed at x = 50, 101 and 152 for three lives.

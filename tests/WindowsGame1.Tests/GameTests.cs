@@ -106,7 +106,7 @@ namespace WindowsGame1.Tests
             using var game = PlayAt(0, -880);
             UntilHit(game, 20);
             Assert.Equal(10, Get<int>(game, "score"));
-            Assert.Equal(1, Get<int[]>(game, "array2")[0]);
+            Assert.Equal(1, Get<int[]>(game, "collected")[0]);
         }
 
         [Fact]
@@ -159,7 +159,7 @@ namespace WindowsGame1.Tests
         public void TreasuresCountOnceAndFrameFourTakesALife()
         {
             using var game = PlayAt(240, -1200);
-            var collected = Get<int[]>(game, "array2");
+            var collected = Get<int[]>(game, "collected");
             // Slot 4, the top of the second stack's rising run, comes first at this height.
             UntilHit(game, 20);
             Assert.Equal(2, Get<int>(game, "life"));
@@ -195,8 +195,8 @@ namespace WindowsGame1.Tests
             using var game = PlayAt(0, -880);
             Set(game, "life", 0);
             Set(game, "score", 30);
-            var collected = Get<int[]>(game, "array2");
-            var counted = Get<int[]>(game, "soud");
+            var collected = Get<int[]>(game, "collected");
+            var counted = Get<int[]>(game, "counted");
             collected[3] = counted[3] = 1;
             Frames(game, 20);
             Assert.Equal(30, Get<int>(game, "score"));
