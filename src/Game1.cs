@@ -52,7 +52,7 @@ namespace WindowsGame1
         int[] stackStarts = new Int32[] { 1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65,  1, 4, 10, 14, 16, 17, 20, 25, 26, 30, 36, 41, 44, 50, 51, 52, 56, 58, 61, 65 };
         /// <summary>
         /// Set to 1 when a treasure slot is collected, which stops it from being drawn. The largest
-        /// slot index reached is 141, inside the 200 entries.
+        /// slot index reached is 131, inside the 200 entries.
         /// </summary>
         int[] collected = new int[200];
         /// <summary>
