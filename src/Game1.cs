@@ -81,7 +81,7 @@ namespace WindowsGame1
             graphics.PreferredBackBufferWidth = 1000;//寬
             graphics.PreferredBackBufferHeight = 700;//高
             int x;
-            for (x=0;x<5;x++)
+            for (x=0;x<dRect.Length;x++)
                 dRect[x] = new Rectangle(x * 85, 0, 80, 85);
             // MyAudio opens its files straight from the Content folder, so background music can
             // start here before LoadContent runs.
@@ -380,7 +380,7 @@ namespace WindowsGame1
                     score = 0;
                     life = 3;
                     Offset_X = 0;
-                    for (int a = 0; a < 200; a++)
+                    for (int a = 0; a < collected.Length; a++)
                     {
                         collected[a] = 0;
                     counted[a] = 0;
