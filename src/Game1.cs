@@ -112,7 +112,7 @@ namespace WindowsGame1
             mySpriteTexture = Content.Load<Texture2D>("background");
             start =Content.Load<Texture2D>("cover");//讀取圖片
             intro = Content.Load<Texture2D>("intro");
-            player1 = Content.Load<Texture2D>("nami-big"); ;
+            player1 = Content.Load<Texture2D>("nami-big");
             player2 = Content.Load<Texture2D>("nami-middle");
             player3 = Content.Load<Texture2D>("nami-small");
             player4 = Content.Load<Texture2D>("gameover-pic");
@@ -213,8 +213,7 @@ namespace WindowsGame1
                     {
                         // C# remainder keeps the sign, so the shift stays within one tile to the
                         // left. With a width of 256 and an offset of -300 the shift is -44.
-                        Vector2 vector2 = new Vector2(a * mySpriteTexture.Width + Offset_X % mySpriteTexture.Width, b1 * mySpriteTexture.Height);
-                        spriteBatch.Draw(mySpriteTexture, vector2, Color.White);
+                        spriteBatch.Draw(mySpriteTexture, new Vector2(a * mySpriteTexture.Width + Offset_X % mySpriteTexture.Width, b1 * mySpriteTexture.Height), Color.White);
                     }
             //設定結束
             //畫寶藏
